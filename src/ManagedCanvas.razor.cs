@@ -191,8 +191,8 @@ public class ManagedCanvas : ComponentBase, IAsyncDisposable
         await DomHelper.RegisterResizeObserver(_jsContainerDiv, dotNetRef);
 
         _jsCanvas = await DomHelper.GetIJSObjectReference(Canvas.CanvasReference);
-        await DomHelper.SetAttribute(_jsCanvas, "ondragover", "e.preventDefault()");
-        await DomHelper.SetAttribute(_jsCanvas, "ondrop", "e.preventDefault()");
+        await DomHelper.SetAttribute(_jsCanvas, "ondragover", "event.preventDefault()");
+        await DomHelper.SetAttribute(_jsCanvas, "ondrop", "event.preventDefault()");
         _canvasContext = await Canvas.CreateCanvas2DAsync();
         await InitializeBackgroundImg();
         await Rescale();

@@ -38,12 +38,23 @@ public class Polygon : ICanvasElement
             {
                 _vertices = new ObservedList<Point>(value, AsBeenUpdated);
             }
+            // The path built from the previous list must be rebuilt from this one.
+            _vertices.HasBeenEdited = true;
+            AsBeenUpdated();
         } 
     }
 
     public Polygon() 
     {
         _vertices = new ObservedList<Point>(new List<Point>(), AsBeenUpdated);
+    }
+
+    /// <summary>
+    /// A polygon on the centred square of the canvas.
+    /// </summary>
+    public Polygon(ManagedCanvas canvas)
+    {
+        _vertices = new ObservedList<Point>(GetCenteredSquareVertices(canvas), AsBeenUpdated);
     }
 
 
@@ -358,14 +369,14 @@ public class EditablePolygon : Polygon, IMouseDownUpCanvasElement, IMouseMoveCan
         {
             if (IsOverPointAnchor(x, y, p, AnchorSize, canvas))
             {
-                // The element is passed back to the canvas before the drag starts when
-                // TopLevelOnEdit is set.
+                // The drag starts before the element is passed back to the canvas when
+                // TopLevelOnEdit is set, so a mouse up handled during that await ends it.
+                _selectedPoint = p;
                 if (TopLevelOnEdit)
                 {
                     await canvas.AddOrUpdateCanvasElement(this);
                 }
                 AsBeenUpdated();
-                _selectedPoint = p;
                 return true;
             }
         }

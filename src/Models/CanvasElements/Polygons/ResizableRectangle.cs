@@ -76,10 +76,10 @@ public class ResizableRectangle : Polygon, IMouseDownUpCanvasElement, ICanvasEle
     private  Point? _focusedPoint;
     public ResizableRectangle(double top, double bottom, double left, double right)
     {
-        _left = top;
-        _right = bottom;
-        _top = left;
-        _bottom = right;
+        _left = left;
+        _right = right;
+        _top = top;
+        _bottom = bottom;
         _vertices.Clear();
         _vertices.Add(_tl);
         _vertices.Add(_tr);
@@ -176,10 +176,11 @@ public class ResizableRectangle : Polygon, IMouseDownUpCanvasElement, ICanvasEle
         {
             if (IsOverPointAnchor(x, y, p, AnchorSize, canvas))
             {
+                // Set before the await, so a mouse up handled during it ends the drag.
+                _selectedPoint = p;
                 if (TopLevelOnEdit)
                     await canvas.AddOrUpdateCanvasElement(this);
                 AsBeenUpdated();
-                _selectedPoint = p;
                 return true;
             }
         }
