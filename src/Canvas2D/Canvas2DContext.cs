@@ -16,7 +16,7 @@ public class Canvas2DContext
     // Calls queued since BeginBatchAsync; null outside a batch, where each call is sent at once.
     private List<object?[]>? _batch;
 
-    public Canvas2DContext(IJSRuntime js, ElementReference canvas)
+    internal Canvas2DContext(IJSRuntime js, ElementReference canvas)
     {
         _js = js;
         _canvas = canvas;

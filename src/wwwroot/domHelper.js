@@ -42,10 +42,10 @@ export function registerResizeObserver(target, dotNetRef) {
     new ResizeObserver(() => dotNetRef.invokeMethodAsync('Rescale')).observe(target);
 }
 
-// Null when the text holds no SVG.
+// Null when the text holds no SVG, or no well-formed one: the parser reports errors in the document.
 export function addDimensionsToSVG(svg, width, height) {
     const root = new DOMParser().parseFromString(svg, 'image/svg+xml').documentElement;
-    if (root.localName !== 'svg') {
+    if (root.localName !== 'svg' || root.getElementsByTagName('parsererror').length > 0) {
         return null;
     }
     root.setAttribute('width', width);
