@@ -214,9 +214,10 @@ public class ManagedCanvas : ComponentBase, IAsyncDisposable
     {
         _forceLoading = forceLoading;
         StateHasChanged();
-        // The short delay yields so the render requested by StateHasChanged can run. The canvas
-        // display style only changes on the next Rescale.
+        // The short delay yields so the render requested by StateHasChanged can run. Rescale then
+        // sets the canvas display style.
         await Task.Delay(1);
+        await Rescale();
     }
 
     public async Task InitializeBackgroundImg()
@@ -228,27 +229,34 @@ public class ManagedCanvas : ComponentBase, IAsyncDisposable
         // While held, this gate blocks WaitUntilBackgroundInitilized until the internal size and
         // image are set.
         await _initBackgroundSemaphore.WaitAsync();
-        if (BackgroundSrc != null)
+        try
         {
-            _backgroundImg = await DomHelper.CreateAndLoadImage(BackgroundSrc);
-            var imgHeight = await DomHelper.GetProperty<double>(_backgroundImg, "height");
-            var imgWidth = await DomHelper.GetProperty<double>(_backgroundImg, "width");
-            // The internal size follows the image's aspect ratio, scaled toward the default size.
-            // For example, a ratio of 2 turns a 1000×500 image into 2000×1000. The casts truncate
-            // any fraction.
-            var ratio = CalculationsHelper.CalculateRatioFromContainerDimensions(DefaultInternalHeight, DefaultInternalWidth, imgHeight, imgWidth, ScalingMode.BOTH);
-            _internalHeight = (long)(imgHeight * ratio);
-            _internalWidth = (long)(imgWidth * ratio);
-        }
-        else
-        {
-            _backgroundImg = null;
-            _internalHeight = DefaultInternalHeight;
-            _internalWidth = DefaultInternalWidth;
-        }
+            if (BackgroundSrc != null)
+            {
+                _backgroundImg = await DomHelper.CreateAndLoadImage(BackgroundSrc);
+                var imgHeight = await DomHelper.GetProperty<double>(_backgroundImg, "height");
+                var imgWidth = await DomHelper.GetProperty<double>(_backgroundImg, "width");
+                // The internal size follows the image's aspect ratio, scaled toward the default size.
+                // For example, a ratio of 2 turns a 1000×500 image into 2000×1000. The casts truncate
+                // any fraction.
+                var ratio = CalculationsHelper.CalculateRatioFromContainerDimensions(DefaultInternalHeight, DefaultInternalWidth, imgHeight, imgWidth, ScalingMode.BOTH);
+                _internalHeight = (long)(imgHeight * ratio);
+                _internalWidth = (long)(imgWidth * ratio);
+            }
+            else
+            {
+                _backgroundImg = null;
+                _internalHeight = DefaultInternalHeight;
+                _internalWidth = DefaultInternalWidth;
+            }
 
-        _drawBackground = true;
-        _initBackgroundSemaphore.Release();
+            _drawBackground = true;
+        }
+        finally
+        {
+            // Released even when the image fails to load, so later waits go on.
+            _initBackgroundSemaphore.Release();
+        }
         await Rescale();
 
     }
@@ -358,6 +366,11 @@ public class ManagedCanvas : ComponentBase, IAsyncDisposable
                 
                 await _canvasContext.EndBatchAsync();
                 var url = await _jsCanvas.InvokeAsync<string>("toDataURL", "image/png");
+                // The previous snapshot is no longer painted, so the browser can let it go.
+                if (background != null)
+                {
+                    await background.DisposeAsync();
+                }
                 background = await DomHelper.CreateAndLoadImage(url);
                 _drawBackground = false;
                 // This runs after _drawBackground is cleared so that _display switches the canvas

@@ -67,6 +67,11 @@ public class ManagedCanvasTests : CanvasTest
         canvas.Render(p => p.Add(c => c.BackgroundSrc, "two.png"));
         Assert.Contains(DomModule.Invocations["createAndLoadImage"], i => (string?)i.Arguments[0] == "two.png");
         Assert.Equal(["background", "foreground"], PassFills());
+
+        // A background whose size cannot be read leaves the initialization gate open.
+        DomModule.Setup<double>("getProperty", i => (string?)i.Arguments[1] == "height").SetException(new JSException("Not loaded"));
+        Assert.ThrowsAny<JSException>(() => canvas.Render(p => p.Add(c => c.BackgroundSrc, "three.png")));
+        await canvas.Instance.WaitUntilBackgroundInitilized().WaitAsync(TimeSpan.FromSeconds(5));
     }
 
     [Fact]
@@ -136,18 +141,16 @@ public class ManagedCanvasTests : CanvasTest
     }
 
     [Fact]
-    public async Task ForceLoadingShowsTheLoadingTextAndHidesTheCanvasFromTheNextRescale()
+    public async Task ForceLoadingShowsTheLoadingTextAndHidesTheCanvas()
     {
         var canvas = Render<ManagedCanvas>();
 
         await canvas.InvokeAsync(() => canvas.Instance.ForceLoading(true));
         Assert.Contains("Chargement...", canvas.Markup);
-        await canvas.InvokeAsync(() => canvas.Instance.Rescale());
         Assert.EndsWith("display:none", LastStyle());
 
         await canvas.InvokeAsync(() => canvas.Instance.ForceLoading(false));
         Assert.DoesNotContain("Chargement...", canvas.Markup);
-        await canvas.InvokeAsync(() => canvas.Instance.Rescale());
         Assert.EndsWith("display:block", LastStyle());
     }
 }

@@ -23,6 +23,8 @@ public class ImageElement : ICanvasElement
         set
         {
             _src = value;
+            // The setter cannot wait, so the old browser image is released without waiting.
+            _ = _img?.DisposeAsync();
             _img =  null;
         }
     }
@@ -40,7 +42,7 @@ public class ImageElement : ICanvasElement
         {
             if (Center == null) 
                 throw new NullReferenceException(nameof(Center));
-            return new Point(Center.X - Width / 2, Center.Y - Width / 2);
+            return new Point(Center.X - _scaledImgWidth / 2, Center.Y - _scaledImgHeight / 2);
         }
     }
     public double Width { get; set; } = 150;
@@ -95,9 +97,9 @@ public class ImageElement : ICanvasElement
     {
         var leftCorner = LeftCorner;
         var imgXmin = leftCorner.X;
-        var imgXmax = leftCorner.X + Width;
+        var imgXmax = leftCorner.X + _scaledImgWidth;
         var imgYmin = leftCorner.Y;
-        var imgYmax = leftCorner.Y + Width;
+        var imgYmax = leftCorner.Y + _scaledImgHeight;
         var isInside = 
             x >= imgXmin && x <= imgXmax
             &&

@@ -234,7 +234,7 @@ public class ResizableRectangle : Polygon, IMouseDownUpCanvasElement, ICanvasEle
         _focusedPoint = null;
         foreach (var p in Vertices)
         {
-            if (IsOverPointAnchor(x, y, p, AddAnchorSize, canvas))
+            if (IsOverPointAnchor(x, y, p, AnchorSize, canvas))
             {
                 
                 _focusedPoint = p;
