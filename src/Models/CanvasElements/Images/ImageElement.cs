@@ -23,8 +23,6 @@ public class ImageElement : ICanvasElement
         set
         {
             _src = value;
-            // The setter cannot wait, so the old browser image is released without waiting.
-            _ = _img?.DisposeAsync();
             _img =  null;
         }
     }
