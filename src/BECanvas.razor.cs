@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 
@@ -13,39 +14,39 @@ namespace Solrotix.Canvas.Base
         /// Sequence numbers are fixed literals so the diff can match frames across renders.
         /// Renumbering or reusing one makes Blazor rebuild or mispair attributes.
         /// </summary>
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenElement(0, "canvas");
-            __builder.AddAttribute(1, "id", Id);
-            __builder.AddAttribute(2, "width", Width);
-            __builder.AddAttribute(3, "height", Height);
-            __builder.AddAttribute(4, "onclick", OnClick);
-            __builder.AddAttribute(5, "oncontextmenu", OnContextMenu);
-            __builder.AddAttribute(6, "ondblclick", OnDblClick);
-            __builder.AddAttribute(7, "onmousedown", OnMouseDown);
-            __builder.AddAttribute(8, "onmousemove", OnMouseMove);
-            __builder.AddAttribute(9, "onmouseout", OnMouseOut);
-            __builder.AddAttribute(10, "onmouseover", OnMouseOver);
-            __builder.AddAttribute(11, "onmouseup", OnMouseUp);
-            __builder.AddAttribute(12, "onmousewheel", OnMouseWheel);
-            __builder.AddAttribute(13, "onpointerdown", OnPointerDown);
-            __builder.AddAttribute(14, "onpointerup", OnPointerUp);
-            __builder.AddAttribute(15, "onpointermove", OnPointerMove);
-            __builder.AddAttribute(16, "ondrag", OnDrag);
-            __builder.AddAttribute(17, "ondragend", OnDragEnd);
-            __builder.AddAttribute(18, "ondragenter", OnDragEnter);
-            __builder.AddAttribute(19, "ondragexit", OnDragExit);
-            __builder.AddAttribute(20, "ondragleave", OnDragLeave);
-            __builder.AddAttribute(21, "ondragover", OnDragOver);
-            __builder.AddAttribute(22, "ondragstart", OnDragStart);
-            __builder.AddAttribute(23, "ondrop", OnDrop);
+            builder.OpenElement(0, "canvas");
+            builder.AddAttribute(1, "id", Id);
+            builder.AddAttribute(2, "width", Width);
+            builder.AddAttribute(3, "height", Height);
+            builder.AddAttribute(4, "onclick", OnClick);
+            builder.AddAttribute(5, "oncontextmenu", OnContextMenu);
+            builder.AddAttribute(6, "ondblclick", OnDblClick);
+            builder.AddAttribute(7, "onmousedown", OnMouseDown);
+            builder.AddAttribute(8, "onmousemove", OnMouseMove);
+            builder.AddAttribute(9, "onmouseout", OnMouseOut);
+            builder.AddAttribute(10, "onmouseover", OnMouseOver);
+            builder.AddAttribute(11, "onmouseup", OnMouseUp);
+            builder.AddAttribute(12, "onmousewheel", OnMouseWheel);
+            builder.AddAttribute(13, "onpointerdown", OnPointerDown);
+            builder.AddAttribute(14, "onpointerup", OnPointerUp);
+            builder.AddAttribute(15, "onpointermove", OnPointerMove);
+            builder.AddAttribute(16, "ondrag", OnDrag);
+            builder.AddAttribute(17, "ondragend", OnDragEnd);
+            builder.AddAttribute(18, "ondragenter", OnDragEnter);
+            builder.AddAttribute(19, "ondragexit", OnDragExit);
+            builder.AddAttribute(20, "ondragleave", OnDragLeave);
+            builder.AddAttribute(21, "ondragover", OnDragOver);
+            builder.AddAttribute(22, "ondragstart", OnDragStart);
+            builder.AddAttribute(23, "ondrop", OnDrop);
             // The capture must follow every attribute and come before CloseElement. _canvasRef is
             // filled only once the element has rendered, so it holds no element before then.
-            __builder.AddElementReferenceCapture(24, (__value) => { _canvasRef = __value; });
-            __builder.CloseElement();
+            builder.AddElementReferenceCapture(24, value => _canvasRef = value);
+            builder.CloseElement();
             // This is added after CloseElement, so the script tag is a sibling of the canvas
             // rather than its child.
-            __builder.AddMarkupContent(25, "\r\n<script src=\"_content/Solrotix.Canvas.Base/blazor.extensions.canvas.js\"></script>");
+            builder.AddMarkupContent(25, "\r\n<script src=\"_content/Solrotix.Canvas.Base/blazor.extensions.canvas.js\"></script>");
         }
 
         #endregion
