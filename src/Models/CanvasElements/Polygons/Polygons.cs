@@ -8,8 +8,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using static Solrotix.Canvas.Base.Models.CanvasElements.Polygons.ClickablePolygon;
-using static Solrotix.Canvas.Base.Models.CanvasElements.Polygons.EditablePolygon;
 
 namespace Solrotix.Canvas.Base.Models.CanvasElements.Polygons;
 
@@ -30,8 +28,8 @@ public class Polygon : ICanvasElement
     public ObservedList<Point> _vertices;
     public virtual IList<Point> Vertices { get => _vertices; set
         {
-            if (value is ObservedList<Point> @observedPoints) {
-                _vertices = (ObservedList<Point>)value;
+            if (value is ObservedList<Point> observedPoints) {
+                _vertices = observedPoints;
                 _vertices.OnUpdate += AsBeenUpdated;
             }
             else
@@ -88,7 +86,7 @@ public class Polygon : ICanvasElement
         await canvas.CanvasContext.SetFillStyleAsync(Color);
         await canvas.CanvasContext.FillAsync(_path2D);
 
-        if (Name! != null)
+        if (Name != null)
         {
             await DrawTextHelper.DrawMultilineText(canvas.CanvasContext, _polyLabel.Centroid.X, _polyLabel.Centroid.Y, Name, TextSize, TextInterline, TextColor, "sans-serif", TextBaseline.Middle);
         }
@@ -302,12 +300,12 @@ public class EditablePolygon : Polygon, IMouseDownUpCanvasElement, IMouseMoveCan
         // Starting from the last vertex makes the first edge the closing one, (last, first). For
         // A,B,C the edges are (C,A), (A,B), (B,C). With zero or one vertex the edge list stays
         // empty.
-        Point second = Vertices.Last();
+        Point previous = Vertices.Last();
         foreach (Point p in Vertices)
         {
-            Edges.Add(new Line(second, p));
+            Edges.Add(new Line(previous, p));
 
-            second = p;
+            previous = p;
         }
     }
 
@@ -319,7 +317,7 @@ public class EditablePolygon : Polygon, IMouseDownUpCanvasElement, IMouseMoveCan
         }
         await base.Draw(canvas);
 
-        double scaledAnchorSize = AnchorSize;
+        double anchorSize = AnchorSize;
         foreach (Point p in Vertices)
         {
             await canvas.CanvasContext.SetFillStyleAsync(AnchorColor);
@@ -327,16 +325,16 @@ public class EditablePolygon : Polygon, IMouseDownUpCanvasElement, IMouseMoveCan
             {
                 await canvas.CanvasContext.SetFillStyleAsync(FocusedAnchorColor);
             }
-            await canvas.CanvasContext.FillRectAsync(p.X - scaledAnchorSize / 2, p.Y - scaledAnchorSize / 2, scaledAnchorSize, scaledAnchorSize);
+            await canvas.CanvasContext.FillRectAsync(p.X - anchorSize / 2, p.Y - anchorSize / 2, anchorSize, anchorSize);
         }
 
         if(_focusedEdge != null)
         {
-            double scaledAddAnchorSize = AddAnchorSize;
+            double addAnchorSize = AddAnchorSize;
 
             await canvas.CanvasContext.SetFillStyleAsync(AddAnchorColor);
             Point p = _focusedEdge.Center;
-            await canvas.CanvasContext.FillRectAsync(p.X - scaledAddAnchorSize / 2, p.Y - scaledAddAnchorSize / 2, scaledAddAnchorSize, scaledAddAnchorSize);
+            await canvas.CanvasContext.FillRectAsync(p.X - addAnchorSize / 2, p.Y - addAnchorSize / 2, addAnchorSize, addAnchorSize);
 
             await canvas.CanvasContext.SetFontAsync($"{AddAnchorTextSize.ToString(CultureInfo.InvariantCulture)}px sans-serif");
 
@@ -353,9 +351,8 @@ public class EditablePolygon : Polygon, IMouseDownUpCanvasElement, IMouseMoveCan
     /// </summary>
     private bool IsOverPointAnchor(double x, double y, Point point, double anchorSize, ManagedCanvas canvas)
     {
-        double scaledAnchorSize = anchorSize;
-        return x >= point.X - scaledAnchorSize / 2 && x <= point.X + scaledAnchorSize / 2 &&
-               y >= point.Y - scaledAnchorSize / 2 && y <= point.Y + scaledAnchorSize / 2;
+        return x >= point.X - anchorSize / 2 && x <= point.X + anchorSize / 2 &&
+               y >= point.Y - anchorSize / 2 && y <= point.Y + anchorSize / 2;
     }
 
     public async Task<bool> OnMouseDown(double x, double y, ManagedCanvas canvas, bool alreadyCatched)
