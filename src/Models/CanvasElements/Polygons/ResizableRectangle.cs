@@ -53,9 +53,7 @@ public class ResizableRectangle : Polygon, IMouseDownUpCanvasElement, ICanvasEle
     {
         get
         {
-            var start = _bottom;
-            var end = _top;
-            return Math.Abs(start - end);
+            return Math.Abs(_bottom - _top);
         }
     }
 
@@ -63,9 +61,7 @@ public class ResizableRectangle : Polygon, IMouseDownUpCanvasElement, ICanvasEle
     {
         get
         {
-            var start = _left;
-            var end = _right;
-            return Math.Abs(start - end);
+            return Math.Abs(_left - _right);
         }
     }
     
@@ -145,7 +141,7 @@ public class ResizableRectangle : Polygon, IMouseDownUpCanvasElement, ICanvasEle
         if (canvas.CanvasContext == null) return;
         await base.Draw(canvas);
 
-        double scaledAnchorSize = AnchorSize;
+        double anchorSize = AnchorSize;
         
         // The fill style is reset for each vertex so only the focused corner gets
         // FocusedAnchorColor. Each anchor is a square centred on its vertex: AnchorSize 40 at
@@ -157,15 +153,14 @@ public class ResizableRectangle : Polygon, IMouseDownUpCanvasElement, ICanvasEle
             {
                 await canvas.CanvasContext.SetFillStyleAsync(this.FocusedAnchorColor);
             }
-            await canvas.CanvasContext.FillRectAsync(p.X - scaledAnchorSize / 2, p.Y - scaledAnchorSize / 2, scaledAnchorSize, scaledAnchorSize);
+            await canvas.CanvasContext.FillRectAsync(p.X - anchorSize / 2, p.Y - anchorSize / 2, anchorSize, anchorSize);
         }
     }
     
     private  bool IsOverPointAnchor(double x, double y, Point point, double anchorSize, ManagedCanvas canvas)
     {
-        var scaledAnchorSize = anchorSize;
         // Bounds are inclusive, so a point exactly on the anchor's border counts as over it.
-        return x >= point.X - scaledAnchorSize / 2 && x <= point.X + scaledAnchorSize / 2 && y >= point.Y - scaledAnchorSize / 2 && y <= point.Y + scaledAnchorSize / 2;
+        return x >= point.X - anchorSize / 2 && x <= point.X + anchorSize / 2 && y >= point.Y - anchorSize / 2 && y <= point.Y + anchorSize / 2;
     }
     public async Task<bool> OnMouseDown(double x, double y, ManagedCanvas canvas, bool alreadyCatched)
     {
@@ -251,15 +246,10 @@ public class ResizableRectangle : Polygon, IMouseDownUpCanvasElement, ICanvasEle
             var dx = _previousDragAndDropPosition.X - x;
             var dy = _previousDragAndDropPosition.Y - y;
                 
-            var newTop = _top - dy;
-            var newBottom = _bottom - dy;
-            var newLeft = _left - dx;
-            var newRight = _right - dx;
-                
-            _left = newLeft;
-            _top = newTop;
-            _bottom = newBottom;
-            _right = newRight;
+            _left -= dx;
+            _top -= dy;
+            _bottom -= dy;
+            _right -= dx;
                 
             _previousDragAndDropPosition.X = x;
             _previousDragAndDropPosition.Y = y;
