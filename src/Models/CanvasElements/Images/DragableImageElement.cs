@@ -7,7 +7,7 @@ namespace Solrotix.Canvas.Base.Models.CanvasElements.Images;
 /// </summary>
 public class DragableImageElement : ImageElement, IMouseMoveCanvasElement, ICanvasElement, IMouseDownUpCanvasElement, IMouseOutCanvasElement, IClickableCanvasElement
 {
-    public delegate Task OnUpdateEvent(DragableImageElement polygon);
+    public delegate Task OnUpdateEvent(DragableImageElement image);
 
     public OnUpdateEvent? OnUpdate { get; set; }
     public OnUpdateEvent? OnRemove { get; set; }

@@ -65,7 +65,7 @@ public class ImageElement : ICanvasElement
         // square. Width 150 with an image 300 high and 600 wide gives 0.25, so 75 by 150.
         if (_img == null)
         {
-            _img ??= await canvas.DomHelper.CreateAndLoadImage(this.Src);
+            _img = await canvas.DomHelper.CreateAndLoadImage(this.Src);
             var imgHeight = await canvas.DomHelper.GetProperty<double>(_img, "height");
             var imgWidth = await canvas.DomHelper.GetProperty<double>(_img, "width");
             var ratio = CalculationsHelper.CalculateRatioFromContainerDimensions(Width, Width, imgHeight, imgWidth, ScalingMode.BOTH);
@@ -77,11 +77,10 @@ public class ImageElement : ICanvasElement
 
         await canvas.CanvasContext.DrawImageAsync(_img, leftCorner.X, leftCorner.Y, _scaledImgWidth, _scaledImgHeight);
 
-        var ctx = canvas.CanvasContext;
         // The label block starts LabelGap below the image's bottom edge, centred on Center.X.
         if (Label != null)
         {
-            await DrawTextHelper.DrawMultilineText(ctx,
+            await DrawTextHelper.DrawMultilineText(canvas.CanvasContext,
                 Center.X, Center.Y + _scaledImgHeight / 2 + LabelGap, Label, LabelSize, LabelInterline, LabelColor);
         }
 
@@ -98,10 +97,9 @@ public class ImageElement : ICanvasElement
         var imgXmax = leftCorner.X + _scaledImgWidth;
         var imgYmin = leftCorner.Y;
         var imgYmax = leftCorner.Y + _scaledImgHeight;
-        var isInside = 
+        return
             x >= imgXmin && x <= imgXmax
             &&
             y >= imgYmin && y <= imgYmax;
-        return isInside;
     }
 }
