@@ -35,16 +35,16 @@ public class DomHelper(IJSRuntime jsRuntime) : IAsyncDisposable
         await module.InvokeAsync<T>("setProperty", target, property, value);
     }
 
-    public async ValueTask<T> GetAttribute<T>(IJSObjectReference target, string property)
+    public async ValueTask<T> GetAttribute<T>(IJSObjectReference target, string attribute)
     {
         var module = await moduleTask.Value;
-        return await module.InvokeAsync<T>("getAttribute", target, property);
+        return await module.InvokeAsync<T>("getAttribute", target, attribute);
     }
 
-    public async Task SetAttribute<T>(IJSObjectReference target, string property, T value)
+    public async Task SetAttribute<T>(IJSObjectReference target, string attribute, T value)
     {
         var module = await moduleTask.Value;
-        await module.InvokeAsync<T>("setAttribute", target, property, value);
+        await module.InvokeAsync<T>("setAttribute", target, attribute, value);
     }
 
     public async ValueTask<IJSObjectReference> CreateElement(string type)
